@@ -1,10 +1,10 @@
 using Aurora.Api;
 using Aurora.View;
-using CrossPattern;
-using DotPattern;
-using LinePattern;
-using LWPolyLinePattern;
-using RectPattern;
+using static AuroraUIComponent.UserControls.CrossPattern;
+using static AuroraUIComponent.UserControls.DotPattern;
+using static AuroraUIComponent.UserControls.LinePattern;
+using static AuroraUIComponent.UserControls.LWPolyLinePattern;
+using static AuroraUIComponent.UserControls.RectPattern;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

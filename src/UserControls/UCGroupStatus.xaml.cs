@@ -1,4 +1,3 @@
-using Aurora.Utils;
 using Aurora;
 using System;
 using System.Collections.Generic;

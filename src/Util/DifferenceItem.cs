@@ -1,7 +1,4 @@
 using Aurora.View;
-using Aurora.ViewModel;
-using AuroraUIComponent.Window;
-using MahApps.Metro.Controls.Dialogs;
 using Newtonsoft.Json;
 using System.Windows;
 using System.Windows.Controls;

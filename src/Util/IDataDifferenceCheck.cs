@@ -1,7 +1,6 @@
 using Aurora;
 using Aurora.View;
 using Newtonsoft.Json;
-using Persistent;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,4 +1,3 @@
-using AuroraUIComponent.Drawings;
 using System.Diagnostics;
 using System.Windows;
 using System.Windows.Controls;

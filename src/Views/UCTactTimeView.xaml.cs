@@ -1,7 +1,5 @@
 using Aurora;
 using Aurora.Api;
-using Aurora.Player.Api;
-using Aurora.Settings.Properties;
 using Aurora.View;
 using System;
 using System.Collections.Generic;

@@ -1,7 +1,5 @@
 using Aurora;
 using Aurora.Api;
-using Aurora.Player.Api;
-using Aurora.Settings.Properties;
 using Aurora.View;
 using AuroraUIComponent.Util.WindowAPI;
 using System;
@@ -20,7 +18,6 @@ namespace AuroraUIComponent.Views
     using System.Reactive.Linq;
     using System.Windows;
     using Aurora.Api;
-    using Aurora.Settings.Properties;
     using AuroraUIComponent.Util.WindowAPI;
     using MahApps.Metro.IconPacks;
     using OxyPlot;

@@ -13,7 +13,7 @@ namespace AuroraUIComponent.UserControls.Behavior
     /// Pulses the key and value background brushes of the attached control while its hover source
     /// is under the pointer or its tooltip is open, and restores the original colors when both end.
     /// </summary>
-    public class BlinkHighlightBehavior : Behavior<UCKeyValueBase>
+    public class BlinkHighlightBehavior : Microsoft.Xaml.Behaviors.Behavior<UCKeyValueBase>
     {
         public static readonly DependencyProperty IsActiveProperty =
             DependencyProperty.Register("IsActive", typeof(bool), typeof(BlinkHighlightBehavior),
