@@ -63,7 +63,7 @@ namespace AuroraUIComponent.Sequence
                         // file is always made.
                         if (lineCount < MaxLogCount) //overwrite to last file
                         {
-                            CurLogFileName = lastLogFile;
+                            CurLogFileName = Path.GetFileName(lastLogFile);
                             createNewFile = false;
                             Log.W($"ReUse Exist File :: Log[{Name}] File[{CurLogFileName}] :: Start from Line[{lineCount}]");
                         }
