@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Data;
 using System.IO;
 using AuroraUIComponent.Util;
 using Xunit;
@@ -31,6 +32,37 @@ namespace AuroraUIComponent.Tests
             Assert.Equal(2, loaded.Count);
             Assert.Equal("B", loaded[1].Name);
             Assert.Equal(1.5, loaded[0].Speed);
+        }
+    
+        [Fact]
+        public void DataTableIsSavedWithItsHeaderAndRowsAppendOnlyToAnExistingFile()
+        {
+            string dir = NewDir();
+            var manager = new CSV_Manager();
+            var table = new DataTable();
+            table.Columns.Add("Time");
+            table.Columns.Add("V");
+            table.Rows.Add("t1", "1");
+
+            Assert.False(manager.Save_DataRowToCsv(dir, "table", table.Rows[0]));
+            Assert.True(manager.Save_DataTableToCsv(dir, "table", table));
+            table.Rows.Add("t2", "2");
+            Assert.True(manager.Save_DataRowToCsv(dir, "table", table.Rows[1]));
+
+            Assert.Equal(new[] { "Time,V,", "t1,1", "t2,2" }, File.ReadAllLines(Path.Combine(dir, "table.csv")));
+            Assert.False(File.Exists(Path.Combine(dir, "missing.csv")));
+        }
+
+        [Fact]
+        public void LoadOfAMissingOrHeaderOnlyFileGivesNull()
+        {
+            string dir = NewDir();
+            Directory.CreateDirectory(dir);
+            File.WriteAllText(Path.Combine(dir, "header.csv"), "Id,Name,Speed\n");
+            var manager = new CSV_Manager();
+
+            Assert.Null(manager.Load_ListFromCsv<Recipe>(Path.Combine(dir, "missing.csv")));
+            Assert.Null(manager.Load_ListFromCsv<Recipe>(Path.Combine(dir, "header.csv")));
         }
     }
 }

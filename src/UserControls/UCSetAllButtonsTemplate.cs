@@ -57,7 +57,7 @@ namespace AuroraUIComponent.UserControls
                 // properties that exist; the first match is taken.
                 var type = props.FirstOrDefault(x => x.Name == item.property);
                 if (type != default)
-                    SetAllDataVM.AddItem(item.display, item.property, item.isShow, type.PropertyType);
+                    SetAllDataVM.AddItem(item.display, item.property, !item.isShow, type.PropertyType);
             }
 
             SetAllDataVM.DelegateSetAllCommand = new DelegateCommand(ProcessSetAllData);

@@ -214,10 +214,10 @@ namespace AuroraUIComponent.Util
                     {
                         if (i < org_List.Count())
                         {
-                            difference.Add(new DifferenceItem($"{prefix} #{i + 1}", $"{org}", "Deleted"));
+                            difference.Add(new DifferenceItem($"{prefix} #{i + 1}", $"{org_List[i]}", "Deleted"));
                         } else if (i < diff_List.Count())
                         {
-                            difference.Add(new DifferenceItem($"{prefix} #{i + 1}", $"Added", $"{diff}"));
+                            difference.Add(new DifferenceItem($"{prefix} #{i + 1}", $"Added", $"{diff_List[i]}"));
                         }
                     }
                 }
