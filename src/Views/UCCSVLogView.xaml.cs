@@ -17,11 +17,16 @@ namespace AuroraUIComponent.Views
     public partial class UCCSVLogView : UserControl
     {
         /// <summary>
-        /// The view has no code-behind logic; all state lives in UCCSVLogViewModel.
+        /// All state lives in UCCSVLogViewModel; the code-behind only hands it the visibility changes.
         /// </summary>
         public UCCSVLogView()
         {
             InitializeComponent();
+        }
+
+        private void UserControl_IsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
+        {
+            (DataContext as UCCSVLogViewModel)?.CMD_VisibleChanged.Execute(e.NewValue);
         }
     }
 }
