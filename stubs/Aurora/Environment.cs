@@ -76,16 +76,14 @@ namespace Aurora
     /// </summary>
     public class ViewManager
     {
-        public List<(string, string)> MenuList { get; set; } = new List<(string, string)>();
+        public List<(string, string)> MenuList { get; } = new List<(string, string)>();
         public (string, string) CurrentMenu { get; private set; }
-        public event EventHandler<(string, string)> MenuChanged;
 
         public List<(string, string)> GetMenuList() => MenuList;
 
         public void ChangeMenu(string mainMenu, string subMenu)
         {
             CurrentMenu = (mainMenu, subMenu);
-            MenuChanged?.Invoke(this, CurrentMenu);
         }
     }
 
