@@ -10,27 +10,14 @@ namespace MahApps.Metro.IconPacks
     public enum PackIconRemixIconKind { None, HomeLine, HomeFill, SettingsLine, CloseLine, CheckLine }
     public enum PackIconFontAwesomeKind { None, HomeSolid, CogSolid, SearchSolid, TimesSolid, CheckSolid }
 
-    public class PackIconUnicons : Control
+    public class PackIconBase<TKind> : Control
     {
-        public PackIconUniconsKind Kind { get; set; }
+        public TKind Kind { get; set; }
         public string Data => "M0,0";
     }
 
-    public class PackIconMaterial : Control
-    {
-        public PackIconMaterialKind Kind { get; set; }
-        public string Data => "M0,0";
-    }
-
-    public class PackIconRemixIcon : Control
-    {
-        public PackIconRemixIconKind Kind { get; set; }
-        public string Data => "M0,0";
-    }
-
-    public class PackIconFontAwesome : Control
-    {
-        public PackIconFontAwesomeKind Kind { get; set; }
-        public string Data => "M0,0";
-    }
+    public class PackIconUnicons : PackIconBase<PackIconUniconsKind> { }
+    public class PackIconMaterial : PackIconBase<PackIconMaterialKind> { }
+    public class PackIconRemixIcon : PackIconBase<PackIconRemixIconKind> { }
+    public class PackIconFontAwesome : PackIconBase<PackIconFontAwesomeKind> { }
 }
