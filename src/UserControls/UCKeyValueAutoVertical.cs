@@ -124,6 +124,7 @@ namespace AuroraUIComponent.UserControls
             RegisterBindings(IsReadOnlyProperty);
 
             RegisterBindings(DecimalPlacesProperty);
+            RegisterBindings(ThousandSeparatorProperty);
             RegisterBindings(UnitProperty);
             RegisterBindings(ShowKeypadProperty);
 

@@ -247,12 +247,14 @@ namespace AuroraUIComponent.Views
                     return;
 
                 // A new header replaces the whole live table, dropping earlier rows and columns.
-                CurrentLog = new DataTable();
+                // The table gets its columns before it is shown, so the grid generates them.
+                DataTable newLog = new DataTable();
                 string[] tempHeaders = singleLine.Split(',');
                 foreach (string header in tempHeaders)
                 {
-                    CurrentLog.Columns.Add(header);
+                    newLog.Columns.Add(header);
                 }
+                CurrentLog = newLog;
             }));
         }
 
