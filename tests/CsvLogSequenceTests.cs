@@ -20,12 +20,21 @@ namespace AuroraUIComponent.Tests
         private readonly AuroraEnvironment _Env = new AuroraEnvironment();
         private readonly ISequence _Seq;
         private readonly BlockingCollection<(string, string, string)> _FileChanged = new BlockingCollection<(string, string, string)>();
+        private readonly BlockingCollection<(string, string, string)> _LogAdded = new BlockingCollection<(string, string, string)>();
+
+        public class Record
+        {
+            public string Step { get; set; }
+            public int Value { get; set; }
+        }
 
         public CsvLogSequenceTests()
         {
             _Seq = _Env.SequenceEntry.Add("CsvLog", CsvLogSequence.Builder());
             _Env.EventObservable.AsObservable(CsvLogSequence.EVENT_NOTIFY_LOG_FILE_CHANGED)
                 .Subscribe(x => _FileChanged.Add(((string, string, string))x.Param));
+            _Env.EventObservable.AsObservable(CsvLogSequence.EVENT_NOTIFY_LOG_ADDED)
+                .Subscribe(x => _LogAdded.Add(((string, string, string))x.Param));
         }
 
         public void Dispose()
@@ -43,19 +52,32 @@ namespace AuroraUIComponent.Tests
 
         private void Start(params CsvLogSetting.LogItem[] logs)
         {
-            var setting = new CsvLogSetting();
-            foreach (var log in logs) setting.Items.Add(log);
-            _Env.Settings.Set("CsvLogSetting", setting);
-            CsvLogSequence.UpdateSetting("CsvLogSetting");
+            Reload("CsvLogSetting", logs);
             _Seq.Start(null);
         }
 
-        private (string, string, string) NextFileChanged(string logName)
+        private void Reload(string settingId, params CsvLogSetting.LogItem[] logs)
+        {
+            var setting = new CsvLogSetting();
+            foreach (var log in logs) setting.Items.Add(log);
+            _Env.Settings.Set(settingId, setting);
+            CsvLogSequence.UpdateSetting(settingId);
+        }
+
+        private static (string, string, string) Next(BlockingCollection<(string, string, string)> events, string logName)
         {
             var deadline = DateTime.Now.AddSeconds(10);
-            while (_FileChanged.TryTake(out var change, deadline - DateTime.Now > TimeSpan.Zero ? deadline - DateTime.Now : TimeSpan.Zero))
+            while (events.TryTake(out var change, deadline - DateTime.Now > TimeSpan.Zero ? deadline - DateTime.Now : TimeSpan.Zero))
                 if (change.Item1 == logName) return change;
-            throw new TimeoutException("No EVENT_NOTIFY_LOG_FILE_CHANGED for " + logName);
+            throw new TimeoutException("No event for " + logName);
+        }
+
+        private (string, string, string) NextFileChanged(string logName) => Next(_FileChanged, logName);
+
+        private static string[] ReadLines(string file)
+        {
+            using (var reader = new StreamReader(new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
+                return reader.ReadToEnd().Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries);
         }
 
         [Fact]
@@ -73,14 +95,38 @@ namespace AuroraUIComponent.Tests
         }
 
         [Fact]
-        public void ShortExistingFileIsReusedAndTheViewerLeavesItOutOfItsFileList()
+        public void RecordsEnqueuedFromAnotherThreadAreWrittenUnderOneHeader()
+        {
+            string dir = NewDir();
+            Start(new CsvLogSetting.LogItem { Name = "Rows", Enable = true, LogDir = dir });
+            string file = Path.Combine(dir, NextFileChanged("Rows").Item3);
+
+            System.Threading.Tasks.Task.Run(() =>
+            {
+                CsvLogSequence.EnqueueLog("Rows", new Record { Step = "Load", Value = 1 });
+                CsvLogSequence.EnqueueLog("Rows", new Record { Step = "Unload", Value = 2 });
+            }).Wait();
+            Next(_LogAdded, "Rows");
+            Next(_LogAdded, "Rows");
+
+            var lines = ReadLines(file);
+            Assert.Equal(3, lines.Length);
+            Assert.Equal("DateTime,Step,Value,", lines[0]);
+            Assert.Matches(@"^\d{4}-\d\d-\d\d \d\d:\d\d:\d\d\.\d{3},Load,1,$", lines[1]);
+            Assert.EndsWith(",Unload,2,", lines[2]);
+        }
+
+        [Theory]
+        [InlineData(10)]
+        [InlineData(-1)]
+        public void ShortExistingFileIsReusedAndTheViewerLeavesItOutOfItsFileList(int maxLogCount)
         {
             string dir = NewDir();
             File.WriteAllLines(Path.Combine(dir, "old.csv"), new[] { "DateTime,A,", "t,1,", "t,2," });
             var viewer = new UCCSVLogViewModel(_Env, "Reuse", dir);
             Assert.Equal(new[] { "Current", "old.csv" }, viewer.FileList);
 
-            Start(new CsvLogSetting.LogItem { Name = "Reuse", Enable = true, LogDir = dir, MaxLogCount = 10, ReUseFileIfExist = true });
+            Start(new CsvLogSetting.LogItem { Name = "Reuse", Enable = true, LogDir = dir, MaxLogCount = maxLogCount, ReUseFileIfExist = true });
 
             Assert.Equal("old.csv", NextFileChanged("Reuse").Item3);
             Assert.Single(Directory.GetFiles(dir));
@@ -115,6 +161,32 @@ namespace AuroraUIComponent.Tests
 
             Assert.DoesNotContain(_FileChanged.ToArray(), x => x.Item1 == "Second");
             Assert.Single(Directory.GetFiles(dir));
+        }
+
+        [Fact]
+        public void DisabledLogDoesNotBlockAnEnabledLogInTheSameFolder()
+        {
+            string dir = NewDir();
+            Start(new CsvLogSetting.LogItem { Name = "Off", Enable = false, LogDir = dir },
+                  new CsvLogSetting.LogItem { Name = "On", Enable = true, LogDir = dir });
+
+            Assert.True(File.Exists(Path.Combine(dir, NextFileChanged("On").Item3)));
+        }
+
+        [Fact]
+        public void LogWhoseDriveIsGoneAfterAReloadDropsItsRecordsAndTheSequenceRunsOn()
+        {
+            Start(new CsvLogSetting.LogItem { Name = "Moved", Enable = true, LogDir = NewDir() });
+            NextFileChanged("Moved");
+
+            Reload("CsvLogSettingMoved",
+                new CsvLogSetting.LogItem { Name = "Moved", Enable = true, LogDir = @"Q:\nowhere" },
+                new CsvLogSetting.LogItem { Name = "Still", Enable = true, LogDir = NewDir() });
+            NextFileChanged("Still");
+            CsvLogSequence.EnqueueLog("Moved", new Record { Step = "Lost", Value = 3 });
+
+            Assert.Null(Next(_LogAdded, "Moved").Item3);
+            Assert.Equal(SequenceRunState.Running, _Seq.RunState);
         }
     }
 }

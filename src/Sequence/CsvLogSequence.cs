@@ -43,6 +43,7 @@ namespace AuroraUIComponent.Sequence
             }
             internal string CheckAndUpdateFileName(bool initialCheck = false)
             {
+                DateTime prevLogFileTime = CurLogFileTime;
                 CurLogFileTime = DateTime.Now;
 
                 bool createNewFile = true;
@@ -59,9 +60,9 @@ namespace AuroraUIComponent.Sequence
                     {
                         int lineCount = CalculateLineCount(lastLogFile);
                         // Reuse only happens while the file holds fewer lines than MaxLogCount.
-                        // With MaxLogCount at its default of -1 the test is never true, so a new
-                        // file is always made.
-                        if (lineCount < MaxLogCount) //overwrite to last file
+                        // A MaxLogCount of 0 or less, the default -1, sets no limit, as in
+                        // SeqCheckNewFile, so the last file is always reused.
+                        if (MaxLogCount <= 0 || lineCount < MaxLogCount) //overwrite to last file
                         {
                             CurLogFileName = Path.GetFileName(lastLogFile);
                             createNewFile = false;
@@ -72,10 +73,9 @@ namespace AuroraUIComponent.Sequence
 
                 if (createNewFile)
                 {
-                    // Both sides come from the same instant set just above, so the strings usually
-                    // match and the index is kept. The counter grows through CloseFileStream and
-                    // is cut back to 0 only when the second changes during this call.
-                    if (DateTime.Now.ToString("yyMMdd-HHmmss") != CurLogFileTime.ToString("yyMMdd-HHmmss"))
+                    // The counter grows through CloseFileStream, so files made in the same second
+                    // get ".1", ".2" and so on; a new file in another second starts again from 0.
+                    if (prevLogFileTime.ToString("yyMMdd-HHmmss") != CurLogFileTime.ToString("yyMMdd-HHmmss"))
                     {
                         CurLogFileIndex = 0;
                     }
@@ -90,11 +90,10 @@ namespace AuroraUIComponent.Sequence
                         while (File.Exists(newFileFullPath))
                         {
                             CurLogFileIndex++;
-                            // After 100 taken names it gives up and returns empty.
-                            // CurLogFileFullPath then still holds the last path that was tried, so
-                            // callers that test that property do not see the failure.
+                            // After 100 taken names it gives up and returns empty. CurLogFileFullPath
+                            // is emptied too, so callers that test that property disable the log.
                             if (CurLogFileIndex > 100)
-                                return string.Empty;
+                                return CurLogFileFullPath = string.Empty;
                             CurLogFileName = CreateFileName(CurLogFileTime, Prefix, Postfix, CurLogFileIndex);
                             newFileFullPath = Path.Combine(CurLogDir, CurLogFileName);
                         }
@@ -138,10 +137,9 @@ namespace AuroraUIComponent.Sequence
                 FStreamWriter = new StreamWriter(FStream);
                 FStreamWriter.AutoFlush = true;
 
-                // A file that already has lines is taken to have its header. A file holding only a
-                // header line gives LogCount 0 after the subtraction, so a second header is
-                // written.
-                IsHeaderWritten = LogCount > 0 ? true : false;
+                // A file that already has lines is taken to have its header, a file holding only
+                // its header line included.
+                IsHeaderWritten = FStream.Length > 0 ? true : false;
                 // This starts the clock for the time-based rollover in SeqCheckNewFile.
                 TimeResetCheckStartTime = DateTime.Now;
             }
@@ -184,11 +182,14 @@ namespace AuroraUIComponent.Sequence
                     contents = $"{dateTime.ToString("yyyy-MM-dd HH:mm:ss.fff")},";
                     foreach (var property in obj.GetType().GetProperties())
                     {
-                        // Values are written raw, with no quoting or escaping. A value that
-                        // contains a comma or a newline will shift the columns.
-                        FStreamWriter.Write(property.GetValue(obj));
+                        // A value holding a comma, a quote or a line break is quoted, with its
+                        // quotes doubled, so it stays in its own column.
+                        string value = $"{property.GetValue(obj)}";
+                        if (value.IndexOfAny(new[] { ',', '"', '\r', '\n' }) >= 0)
+                            value = "\"" + value.Replace("\"", "\"\"") + "\"";
+                        FStreamWriter.Write(value);
                         FStreamWriter.Write(",");
-                        contents += property.GetValue(obj) + ",";
+                        contents += value + ",";
                     }
                     FStreamWriter.WriteLine("");
                     LogCount++;
@@ -200,6 +201,9 @@ namespace AuroraUIComponent.Sequence
             {
                 if (FStreamWriter != null) FStreamWriter.Close();
                 if (FStream != null) FStream.Close();
+                // A closed log writes nothing until MakeFileStream opens it again.
+                FStreamWriter = null;
+                FStream = null;
 
                 // The index goes up only for enabled logs, so the next CheckAndUpdateFileName in
                 // the same second starts from the next free number.
@@ -307,7 +311,7 @@ namespace AuroraUIComponent.Sequence
         private const string SEQ_CheckNewFile = "CheckNewFile";
         private const string SEQ_CheckNewLogData = "CheckNewLogData";
         private const string SEQ_CheckSettingUpdated = "CheckSettingUpdated";
-        static bool NeedUpdate = false;
+        static volatile bool NeedUpdate = false;
         static string SettingId = null;
         private static string SeqCheckSettingUpdated(SequenceContext context, string id, ICollection<string> branches, SequenceActionResult param)
         {
@@ -321,9 +325,10 @@ namespace AuroraUIComponent.Sequence
         public static void UpdateSetting(string settingId)
         {
             // Only flags are set here. The reload happens on the sequence thread at the next
-            // decision step.
-            NeedUpdate = true;
+            // decision step. The id is set before the flag, so a reload that sees the flag
+            // reads the new id.
             SettingId = settingId;
+            NeedUpdate = true;
         }
 
         private static SequenceActionResult SeqInitNode(SequenceContext context, string id, SequenceActionResult param)
@@ -345,8 +350,9 @@ namespace AuroraUIComponent.Sequence
                 foreach (var item in Logs)
                 {
                     // Every open stream is closed before the settings are copied in. Logs dropped
-                    // from the setting stay in the list but keep their old state.
+                    // from the setting stay in the list, disabled.
                     item.CloseFileStream();
+                    item.Enable = false;
                 }
                 foreach (var logSetting in setting.Items)
                 {
@@ -359,9 +365,9 @@ namespace AuroraUIComponent.Sequence
                 }
                 for (int i = 0; i < Logs.Count(); i++)
                 {
-                    // Only the first log with a given LogDir stays enabled. Later ones with the
-                    // same folder are disabled, so two logs do not share a folder.
-                    if (Logs.Take(i).Any(x => x.LogDir == Logs[i].LogDir))
+                    // Only the first enabled log with a given LogDir stays enabled. Later ones with
+                    // the same folder are disabled, so two logs do not share a folder.
+                    if (Logs.Take(i).Any(x => x.Enable && x.LogDir == Logs[i].LogDir))
                     {
                         Log.E($"Duplicated LogDir :: Check [{Logs[i].Name}] Setting !!");
                         Logs[i].Enable = false;
@@ -548,10 +554,9 @@ namespace AuroraUIComponent.Sequence
                 //Queueing
                 if (logItem != null)
                 {
-                    // The enqueue runs on the WPF dispatcher while the caller still holds _lock.
-                    // The lock is what serializes it with the sequence thread's dequeue, because
-                    // Queue is not thread-safe.
-                    Application.Current.Dispatcher.Invoke(new Action(() => logItem.ItemToSave.Enqueue((DateTime.Now, writeHeader, obj))));
+                    // The enqueue runs on the caller's thread under _lock, which serializes it with
+                    // the sequence thread's dequeue, because Queue is not thread-safe.
+                    logItem.ItemToSave.Enqueue((DateTime.Now, writeHeader, obj));
                 }
             }
         }

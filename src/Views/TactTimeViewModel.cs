@@ -145,12 +145,11 @@ namespace AuroraUIComponent.Views
         {
             if (isFirst)
             {                
-                // Only the Min value goes in; Max1 and Max2 are never passed on.
-                _tactData.Start(Files1.ToList(), FilePath1, SearchStr, Min1, CaseType.Case1, st, et);
+                _tactData.Start(Files1.ToList(), FilePath1, SearchStr, Min1, CaseType.Case1, st, et, Max1);
             }
             else
             {
-                _tactData.Start(Files2.ToList(), FilePath2, SearchStr, Min2, CaseType.Case2, st, et);
+                _tactData.Start(Files2.ToList(), FilePath2, SearchStr, Min2, CaseType.Case2, st, et, Max2);
             }
         }
 

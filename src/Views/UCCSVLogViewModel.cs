@@ -265,16 +265,19 @@ namespace AuroraUIComponent.Views
                 if (string.IsNullOrEmpty(singleLine))
                     return;
 
-                if (CurrentLog == null)
-                {
-                    // A line before any header gets a table with no columns.
-                    CurrentLog = new DataTable();
-                }
+                // A line before any header starts a table with no columns.
+                DataTable log = CurrentLog ?? new DataTable();
 
                 string[] tempItems = singleLine.Split(',');
-                // Rows.Add takes the split fields as column values; a line with more fields than
-                // columns makes it throw.
-                CurrentLog.Rows.Add(tempItems);
+                // Rows.Add takes the split fields as column values. A field past the columns, on a
+                // line before any header or one whose value holds a comma, gets a column of its own.
+                while (log.Columns.Count < tempItems.Length)
+                {
+                    log.Columns.Add();
+                }
+                log.Rows.Add(tempItems);
+                // A new table is shown only once it has its columns, so the grid generates them.
+                CurrentLog = log;
 
             }));
 
@@ -286,6 +289,9 @@ namespace AuroraUIComponent.Views
             if (SelectedFile == CURRENT_LOG)
                 return;
 
+            // The previous file's table is dropped first, so a file that fails to read shows
+            // nothing rather than the previous file.
+            FileLog = null;
             try
             {
                 // Invoke blocks until the file is read, so FileLog is set before UpdateView
@@ -301,7 +307,7 @@ namespace AuroraUIComponent.Views
                         using (var reader = new StreamReader(fs))
                         {
                             string headerLine = reader.ReadLine();
-                            // An empty file or blank first line leaves FileLog as it was.
+                            // An empty file or blank first line leaves FileLog empty.
                             if (headerLine == null || string.IsNullOrEmpty(headerLine))
                                 return;
 

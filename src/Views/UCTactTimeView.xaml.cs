@@ -55,12 +55,13 @@ namespace AuroraUIComponent.Views
         /// Reads every listed file under filePath and stores matching tact times in the run chosen
         /// by caseType.
         /// </summary>
-        internal void Start(IList<string> files, string filePath, string searchKeyWord, double minFilter, CaseType caseType = CaseType.Case1, DateTime? st = null, DateTime? et = null)
+        internal void Start(IList<string> files, string filePath, string searchKeyWord, double minFilter, CaseType caseType = CaseType.Case1, DateTime? st = null, DateTime? et = null, double maxFilter = 0)
         {
             _caseType = caseType;
             // searchKeyWord goes into the pattern unescaped, so regex characters in it take
-            // effect; group 1 is the step name, group 2 the tact text.
-            regex = new Regex($"{searchKeyWord}(.*), tact\\[(.*)\\]");
+            // effect; the named groups hold the step name and the tact text, whatever groups the
+            // keyword adds.
+            regex = new Regex($"{searchKeyWord}(?<name>.*), tact\\[(?<tact>.*)\\]");
 
             // currentFolder 에서 로그 파일별로 검색하여 결과 수집
             foreach (var sfile in files)
@@ -74,7 +75,7 @@ namespace AuroraUIComponent.Views
                 string[] lines = File.ReadAllLines(file, Encoding.Default);
                 for (int index = 0, count = lines.Length; index < count; index++)
                 {
-                    GetTact(lines[index], minFilter);
+                    GetTact(lines[index], minFilter, maxFilter);
                 }
             }
             List<string> removeKey;
@@ -122,7 +123,7 @@ namespace AuroraUIComponent.Views
         /// <summary>
         /// Turns one log line into a timed tact value for the step it names.
         /// </summary>
-        private void GetTact(string line, double minFilter)
+        private void GetTact(string line, double minFilter, double maxFilter)
         {
             /*
              *  [0] 2022-09-24 16:59:42.487    INFO  TCPuller   00001900, table, tact[0.001111951] 
@@ -142,14 +143,17 @@ namespace AuroraUIComponent.Views
                 Match match = regex.Match(_line);
                 if (match.Success)
                 {
-                    string name = match.Groups[1].Value;
-                    string tact = match.Groups[2].Value;
+                    string name = match.Groups["name"].Value;
+                    string tact = match.Groups["tact"].Value;
 
-                    // Tact text must parse as a TimeSpan such as 0:00:00.0119675; a plain number
-                    // like 0.001111951 is read as days.
-                    TimeSpan tactTime = TimeSpan.Parse(tact);
-                    // Samples shorter than minFilter milliseconds are ignored.
+                    // Tact text is a TimeSpan such as 0:00:00.0119675, or a plain number of seconds
+                    // such as 0.001111951.
+                    TimeSpan tactTime = tact.Contains(":") ? TimeSpan.Parse(tact)
+                        : TimeSpan.FromTicks((long)Math.Round(double.Parse(tact, System.Globalization.CultureInfo.InvariantCulture) * TimeSpan.TicksPerSecond));
+                    // Samples shorter than minFilter milliseconds are ignored, and so are samples
+                    // longer than a maxFilter above 0.
                     if (tactTime.TotalMilliseconds < minFilter) return;
+                    if (maxFilter > 0 && tactTime.TotalMilliseconds > maxFilter) return;
 
                     // A step seen for the first time gets both run slots created.
                     if (!_dictLogItems.TryGetValue(name, out var value))
