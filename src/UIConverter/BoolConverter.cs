@@ -13,12 +13,12 @@ namespace AuroraUIComponent.UIConverter
         public object TrueValue { get; set; } = true;
         public object FalseValue { get; set; } = false;
 
-        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        public virtual object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
             return value is bool b && b ? TrueValue : FalseValue;
         }
 
-        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        public virtual object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
             return Equals(value, TrueValue);
         }

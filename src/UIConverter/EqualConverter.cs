@@ -40,9 +40,9 @@ namespace AuroraUIComponent.UIConverter
                     return CompareValue.Equals(value) ? TrueValue : FalseValue;
 
                 case ConverterType.STRING:
-                    // A null bound value throws here, and in the numeric cases Convert.ToXxx turns
-                    // null into 0, so null equals a CompareValue of 0.
-                    return CompareValue.ToString().Equals(value.ToString()) ? TrueValue : FalseValue;
+                    // A null bound value gives FalseValue here, and in the numeric cases
+                    // Convert.ToXxx turns null into 0, so null equals a CompareValue of 0.
+                    return CompareValue.ToString().Equals(value?.ToString()) ? TrueValue : FalseValue;
 
                 case ConverterType.INT:
                     // Convert.ToInt32 rounds to nearest even, so 2.5 and 2 both become 2 and
@@ -76,26 +76,26 @@ namespace AuroraUIComponent.UIConverter
                 return FalseValue;
             }
 
-            // The second binding value overwrites CompareValue on the shared instance, which a
-            // later single-value Convert then also uses.
-            CompareValue = values[1];
+            // The second binding value is compared against here; CompareValue is left as
+            // configured for single-value conversions on the same instance.
+            object compareValue = values[1];
             switch (CompareValueType)
             {
                 default:
                 case ConverterType.OBJECT:
-                    return CompareValue.Equals(values[0]) ? TrueValue : FalseValue;
+                    return compareValue.Equals(values[0]) ? TrueValue : FalseValue;
 
                 case ConverterType.STRING:
-                    return CompareValue.ToString().Equals(values[0].ToString()) ? TrueValue : FalseValue;
+                    return compareValue.ToString().Equals(values[0].ToString()) ? TrueValue : FalseValue;
 
                 case ConverterType.INT:
-                    return System.Convert.ToInt32(CompareValue).Equals(System.Convert.ToInt32(values[0])) ? TrueValue : FalseValue;
+                    return System.Convert.ToInt32(compareValue).Equals(System.Convert.ToInt32(values[0])) ? TrueValue : FalseValue;
 
                 case ConverterType.DOUBLE:
-                    return System.Convert.ToDouble(CompareValue).Equals(System.Convert.ToDouble(values[0])) ? TrueValue : FalseValue;
+                    return System.Convert.ToDouble(compareValue).Equals(System.Convert.ToDouble(values[0])) ? TrueValue : FalseValue;
 
                 case ConverterType.FLOAT:
-                    return System.Convert.ToSingle(CompareValue).Equals(System.Convert.ToSingle(values[0])) ? TrueValue : FalseValue;
+                    return System.Convert.ToSingle(compareValue).Equals(System.Convert.ToSingle(values[0])) ? TrueValue : FalseValue;
             }
         }
 
@@ -371,8 +371,12 @@ namespace AuroraUIComponent.UIConverter
                 int ival = (int)value;
                 return ival * Multiply;
             }
+            else if (value is float || value is long)
+            {
+                return System.Convert.ToDouble(value) * Multiply;
+            }
 
-            // Unsupported types, including float, long and null, give int 0 rather than a double.
+            // Other types, null included, give int 0 rather than a double.
             return 0;
         }
 

@@ -44,7 +44,8 @@ namespace AuroraUIComponent.UIConverter
 
         /// <summary>
         /// Turns each array entry back into its {i} placeholder, in array order, so an earlier
-        /// entry that occurs inside a later one is replaced first.
+        /// entry that occurs inside a later one is replaced first. An empty or null entry has no
+        /// text to find and is skipped.
         /// </summary>
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
@@ -53,7 +54,8 @@ namespace AuroraUIComponent.UIConverter
                 for (int i = 0; i < strArray.Length; i++)
                 {
                     string rep = $"{{{i}}}";
-                    str = str.Replace(strArray[i], rep);
+                    if (!string.IsNullOrEmpty(strArray[i]))
+                        str = str.Replace(strArray[i], rep);
                 }
                 return str;
             }

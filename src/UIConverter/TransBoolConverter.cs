@@ -8,7 +8,7 @@ namespace AuroraUIComponent.UIConverter
 {
     public class TransBoolConverter : BoolConverter
     {
-        public new object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        public override object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
             object ret = base.Convert(value, targetType, parameter, culture);
             if (ret is string tResource)
@@ -23,10 +23,10 @@ namespace AuroraUIComponent.UIConverter
             }
         }
         /// <summary>
-        /// Declared with new, so callers going through IValueConverter get the base methods, not
-        /// these.
+        /// Overrides the base, so callers going through IValueConverter, as bindings do, get these
+        /// methods.
         /// </summary>
-        public new object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        public override object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
             return base.ConvertBack(value, targetType, parameter, culture);
         }

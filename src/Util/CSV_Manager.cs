@@ -74,9 +74,9 @@ namespace AuroraUIComponent.Util
         public bool Save_ListToCsv<T>(string fullPath, List<T> dataList, bool useHeader = true, FileMode fileMode = FileMode.Append)
         {
             // A bare file name gives an empty folder, which the overload below resolves against
-            // the working directory.
+            // the working directory. That overload adds ".csv", so the path's own is dropped.
             string dirPath = Path.GetDirectoryName(fullPath);
-            string fileName = Path.GetFileName(fullPath);
+            string fileName = string.Equals(Path.GetExtension(fullPath), ".csv", StringComparison.OrdinalIgnoreCase) ? Path.GetFileNameWithoutExtension(fullPath) : Path.GetFileName(fullPath);
             return Save_ListToCsv(dirPath, fileName, dataList, useHeader, fileMode);
         }
 
@@ -517,7 +517,7 @@ namespace AuroraUIComponent.Util
         public bool Save_DataTableToCsv(string fullPath, DataTable dataTable)
         {
             string dirPath = Path.GetDirectoryName(fullPath);
-            string fileName = Path.GetFileName(fullPath);
+            string fileName = string.Equals(Path.GetExtension(fullPath), ".csv", StringComparison.OrdinalIgnoreCase) ? Path.GetFileNameWithoutExtension(fullPath) : Path.GetFileName(fullPath);
             return Save_DataTableToCsv(dirPath, fileName, dataTable);
         }
         /// <summary>
@@ -581,8 +581,8 @@ namespace AuroraUIComponent.Util
                         if (!existFile)
                         {
                             // The header keeps its trailing comma: columns Time and V give
-                            // "Time,V,". Load_DataTableFromCsv stops one entry short to match
-                            // this.
+                            // "Time,V,". Load_DataTableFromCsv leaves out the empty last entry to
+                            // match this.
                             string headerLine = string.Empty;
                             foreach (DataColumn col in dataTable.Columns)
                             {
@@ -681,10 +681,11 @@ namespace AuroraUIComponent.Util
                     DataRow newrow = dataTable.NewRow();
 
                     // 각 데이터 구조체에 넣어줌
-                    for (int j = 0; j < propertys.Length - 1; j++)
+                    for (int j = 0; j < propertys.Length - (propertys[propertys.Length - 1] == string.Empty ? 1 : 0); j++)
                     {
-                        // The loop stops before the last header entry, which for "Time,V," is the
-                        // empty one. Empty fields are skipped and stay DBNull.
+                        // The loop stops before an empty last header entry, as "Time,V," has, and
+                        // takes every entry of a header with no trailing comma, as "Time,V" from
+                        // Save_DataColumnsToCsv. Empty fields are skipped and stay DBNull.
                         if (string.IsNullOrEmpty(values[j]))
                             continue;
 

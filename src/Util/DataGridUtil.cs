@@ -149,7 +149,9 @@ namespace AuroraUIComponent.Util
                     }
 
                     int index = columnIndex + j;
-                    DataGridColumn dataGridColumn = grid.Columns[index];
+                    // index counts display positions, which differ from the collection order once
+                    // the user has dragged columns.
+                    DataGridColumn dataGridColumn = grid.ColumnFromDisplayIndex(index);
 
                     // Bound columns try the built-in conversion first, then
                     // propertyParseValueCallback. Other columns go to convertNoBindableColumn with
@@ -234,8 +236,9 @@ namespace AuroraUIComponent.Util
                             return false;
 
                         // The text is parsed as double and rounded to even: "2.5" becomes 2 and
-                        // "3.5" becomes 4. A value outside the int range throws OverflowException,
-                        // which propagates out of the paste.
+                        // "3.5" becomes 4. A value outside the int range, or NaN, returns false.
+                        if (double.IsNaN(forCovertNewInt) || Math.Round(forCovertNewInt) < int.MinValue || Math.Round(forCovertNewInt) > int.MaxValue)
+                            return false;
                         int convertNewInt = Convert.ToInt32(forCovertNewInt);
                         propertyInfo.SetValue(item, convertNewInt);
                         return true;

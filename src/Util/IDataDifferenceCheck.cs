@@ -35,8 +35,9 @@ namespace AuroraUIComponent.Util
                 {
                     if (i < primaryTypeArrayOrg.Count() && i < primaryTypeArrayDiff.Count())
                     {
-                        // Item labels are 1-based.
-                        CheckPrimaryType<T>(ref difference, $"{prefix} #{i + 1}", primaryTypeArrayOrg.ElementAt(i), primaryTypeArrayDiff.ElementAt(i));
+                        // Item labels are 1-based. CheckPrimaryTypeAll also reports an item that
+                        // turns null or stops being null.
+                        CheckPrimaryTypeAll(ref difference, $"{prefix} #{i + 1}", primaryTypeArrayOrg.ElementAt(i), primaryTypeArrayDiff.ElementAt(i));
                     } else
                     {
                         if (i < primaryTypeArrayOrg.Count())

@@ -124,12 +124,13 @@ namespace AuroraUIComponent.Util
                             continue;
                         }
 
-                        // Ends given high to low are swapped, so "5~3" yields 3, 4, 5.
-                        for (int i = Math.Min(from, to); i <= Math.Max(from, to); i++)
+                        // Ends given high to low are swapped, so "5~3" yields 3, 4, 5. i is a long,
+                        // so a range ending at int.MaxValue still ends.
+                        for (long i = Math.Min(from, to); i <= Math.Max(from, to); i++)
                         {
-                            if (result.Contains(i) == false && MinValue <= i && MaxValue >= i)
+                            if (result.Contains((int)i) == false && MinValue <= i && MaxValue >= i)
                             {
-                                result.Add(i);
+                                result.Add((int)i);
                             }
                         }                        
                     }

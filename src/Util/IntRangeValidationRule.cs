@@ -125,12 +125,13 @@ namespace AuroraUIComponent.Util
                             continue;
                         }
 
-                        // Reversed ranges are walked from the lower end.
-                        for (int i = Math.Min(from, to); i <= Math.Max(from, to); i++)
+                        // Reversed ranges are walked from the lower end. i is a long, so a range
+                        // ending at int.MaxValue still ends.
+                        for (long i = Math.Min(from, to); i <= Math.Max(from, to); i++)
                         {
-                            if (result.Contains(i) == false && MinValue <= i && MaxValue >= i)
+                            if (result.Contains((int)i) == false && MinValue <= i && MaxValue >= i)
                             {
-                                result.Add(i);
+                                result.Add((int)i);
                             }
                         }                        
                     }
