@@ -135,10 +135,11 @@ namespace AuroraUIComponent.UserControls
                 return (IList<Dot>)GetValue(DrawDotListProperty);
             }
             // The handler is attached after SetValue, only when the value is assigned through this
-            // setter. Bindings or SetValue calls bypass the setter and attach nothing. A replaced
-            // collection keeps its handler.
+            // setter. Bindings or SetValue calls bypass the setter and attach nothing. The replaced
+            // collection's handler is detached first, so a collection assigned again has only one.
             set
             {
+                if (DrawDotList is ObservableCollection<Dot> oldList) oldList.CollectionChanged -= Canvas_CollectionChanged;
                 SetValue(DrawDotListProperty, value);
                 if (DrawDotList is ObservableCollection<Dot>)
                 {
@@ -156,6 +157,7 @@ namespace AuroraUIComponent.UserControls
             }
             set
             {
+                if (DrawLineList is ObservableCollection<Line> oldList) oldList.CollectionChanged -= Canvas_CollectionChanged;
                 SetValue(DrawLineListProperty, value);
                 if (DrawLineList is ObservableCollection<Line>)
                 {
@@ -173,6 +175,7 @@ namespace AuroraUIComponent.UserControls
             }
             set
             {
+                if (DrawRectList is ObservableCollection<RectPattern.Rect> oldList) oldList.CollectionChanged -= Canvas_CollectionChanged;
                 SetValue(DrawRectListProperty, value);
                 if (DrawRectList is ObservableCollection<RectPattern.Rect>)
                 {
@@ -190,6 +193,7 @@ namespace AuroraUIComponent.UserControls
             }
             set
             {
+                if (DrawLWPolyLine is ObservableCollection<PathElement> oldList) oldList.CollectionChanged -= Canvas_CollectionChanged;
                 SetValue(DrawLWPolyLineProperty, value);
                 if (DrawLWPolyLine is ObservableCollection<PathElement>)
                 {
@@ -212,6 +216,7 @@ namespace AuroraUIComponent.UserControls
             }
             set
             {
+                if (DrawCrossList is ObservableCollection<Cross> oldList) oldList.CollectionChanged -= Canvas_CollectionChanged;
                 SetValue(DrawCrossListProperty, value);
                 if (DrawCrossList is ObservableCollection<Cross>)
                 {
@@ -882,7 +887,7 @@ namespace AuroraUIComponent.UserControls
             }
             FormattedText ft = new FormattedText(text,
                         CultureInfo.GetCultureInfo("ko-KR"),
-                        FlowDirection.RightToLeft,
+                        FlowDirection.LeftToRight,
                         new Typeface("Arial"),
                         fontHeight,
                         brush, PixelDip);

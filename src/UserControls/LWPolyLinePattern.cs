@@ -132,6 +132,10 @@ namespace AuroraUIComponent.UserControls
                     ratio = tpWidth / (maxX - minX);
                 else
                     ratio = tpHeight / (maxY - minY);
+                // A path with no extent, such as a single vertex, has nothing to scale and is
+                // only centred.
+                if (double.IsInfinity(ratio))
+                    ratio = 1;
 
                 // The offset is worked out in unscaled units, as half of area/ratio minus minimum
                 // minus maximum, because UpdateCalculatedPath adds it before multiplying.

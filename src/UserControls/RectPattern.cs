@@ -144,15 +144,17 @@ namespace AuroraUIComponent.UserControls
             public double OffsetY { get => _OffsetY; set => SetProperty(ref _OffsetY, value); }
 
             /// <summary>
-            /// Treats START as the top-left corner and extends the box by the absolute width and
-            /// height. With START (10,10) and END (4,20), x is matched from 10 to 16 and y from 10
-            /// to 20, and the edges count as inside.
+            /// Takes the smaller corner coordinates as the top-left corner and extends the box by
+            /// the absolute width and height. With START (10,10) and END (4,20), x is matched from
+            /// 4 to 10 and y from 10 to 20, and the edges count as inside.
             /// </summary>
             public bool Contains(System.Windows.Point point)
             {
                 var width = Math.Abs(_START_X - _END_X);
                 var height = Math.Abs(_START_Y - _END_Y);
-                if (point.X >= START_X && point.X - width <= START_X && point.Y >= START_Y && point.Y - height <= START_Y)
+                var left = Math.Min(_START_X, _END_X);
+                var top = Math.Min(_START_Y, _END_Y);
+                if (point.X >= left && point.X - width <= left && point.Y >= top && point.Y - height <= top)
                     return true;
                 return false;
             }

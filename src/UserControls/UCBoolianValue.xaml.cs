@@ -31,14 +31,18 @@ namespace AuroraUIComponent.UserControls
         }
 
         /// <summary>
-        /// An empty or null key collapses the label column so only the lamp shows. The width is not
-        /// restored here if the text is later set.
+        /// An empty or null key collapses the label column so only the lamp shows; a key set later
+        /// gives it back its width.
         /// </summary>
         protected override void KeyTextChanged(string newValue)
         {
             if(string.IsNullOrEmpty(newValue))
             {
                 GridParent.ColumnDefinitions[0].Width = new GridLength(0);
+            }
+            else
+            {
+                GridParent.ColumnDefinitions[0].Width = new GridLength(1, GridUnitType.Star);
             }
         }
     }

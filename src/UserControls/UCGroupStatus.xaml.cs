@@ -60,6 +60,9 @@ namespace AuroraUIComponent.UserControls
             }
             set
             {
+                // The previous collection is let go, and one assigned again is not subscribed twice.
+                if (GetValue(StatusListProperty) is ObservableCollection<StatusItem> oldList)
+                    oldList.CollectionChanged -= StatusList_CollectionChanged;
                 this.SetValue(StatusListProperty, value);
                 // Bindings set the value without this setter, so CollectionChanged is subscribed
                 // only for collections assigned through this property.
@@ -119,7 +122,8 @@ namespace AuroraUIComponent.UserControls
 
                 for (int i = 0; i < StatusList?.Count; i++)
                 {
-                    if (oldTitle == null)
+                    // The first item opens the first header; a null GroupName is a group like any other.
+                    if (i == 0)
                     {
                         oldTitle = StatusList[i].GroupName;
                         columns = 1;
@@ -144,6 +148,7 @@ namespace AuroraUIComponent.UserControls
 
                 }
                 gridTitle.ColumnDefinitions.Clear();
+                gridTitle.Children.Clear();
 
                 for (int i = 0; i < Titles.Count; i++)
                 {

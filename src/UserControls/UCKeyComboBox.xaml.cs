@@ -49,14 +49,18 @@ namespace AuroraUIComponent.UserControls
         }
 
         /// <summary>
-        /// An empty or null key collapses the label column to zero width. The width is not restored
-        /// here.
+        /// An empty or null key collapses the label column to zero width; a key set later gives it
+        /// back its width.
         /// </summary>
         protected override void KeyTextChanged(string newValue)
         {
             if (string.IsNullOrEmpty(newValue))
             {
                 GridParent.ColumnDefinitions[0].Width = new GridLength(0);
+            }
+            else
+            {
+                GridParent.ColumnDefinitions[0].Width = new GridLength(1, GridUnitType.Star);
             }
         }
     }

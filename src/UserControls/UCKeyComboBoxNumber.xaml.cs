@@ -95,6 +95,10 @@ namespace AuroraUIComponent.UserControls
             {
                 GridParent.ColumnDefinitions[0].Width = new GridLength(0);
             }
+            else
+            {
+                GridParent.ColumnDefinitions[0].Width = new GridLength(1, GridUnitType.Star);
+            }
         }
     }
 }

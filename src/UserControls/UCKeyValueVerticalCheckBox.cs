@@ -33,14 +33,19 @@ namespace AuroraUIComponent.UserControls
         }
 
         /// <summary>
-        /// Null or empty key text collapses the key column to zero width. This needs GridParent to
-        /// define at least one column, or the index throws.
+        /// Null or empty key text collapses the key column to zero width, and a key set later gives
+        /// it back its Auto width. This needs GridParent to define at least one column, or the
+        /// index throws.
         /// </summary>
         protected override void KeyTextChanged(string newValue)
         {
             if (string.IsNullOrEmpty(newValue))
             {
                 GridParent.ColumnDefinitions[0].Width = new GridLength(0d);
+            }
+            else
+            {
+                GridParent.ColumnDefinitions[0].Width = GridLength.Auto;
             }
         }
     }

@@ -108,8 +108,21 @@ namespace AuroraUIComponent.UserControls.Behavior
         {
             var c = (BlinkHighlightBehavior)d;
             if (c.AssociatedObject == null) return;
-            // The old value is already gone from the property here, so UnhookSources unhooks the
-            // new source, not the previous one; a replaced source keeps calling these handlers.
+            // The old value is already gone from the property here, so the previous source is
+            // unhooked from e.OldValue and its state dropped; UnhookSources then keeps the current
+            // sources from being hooked twice.
+            if (e.Property == HoverSourceProperty && e.OldValue is FrameworkElement oldHover)
+            {
+                oldHover.MouseEnter -= c.HoverSource_MouseEnter;
+                oldHover.MouseLeave -= c.HoverSource_MouseLeave;
+                c._hover = false;
+            }
+            if (e.Property == ToolTipSourceProperty && e.OldValue is ToolTip oldToolTip)
+            {
+                oldToolTip.Opened -= c.ToolTipSource_Opened;
+                oldToolTip.Closed -= c.ToolTipSource_Closed;
+                c._open = false;
+            }
             c.UnhookSources();
             c.HookSources();
             c.UpdateIsActive();

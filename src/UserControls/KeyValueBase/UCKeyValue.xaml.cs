@@ -14,13 +14,17 @@ namespace AuroraUIComponent.UserControls.KeyValueBase
         }
 
         /// <summary>
-        /// An empty key folds the key label away.
+        /// An empty key folds the key label away, and a key set later shows it again.
         /// </summary>
         protected override void KeyTextChanged(string newValue)
         {
             if (string.IsNullOrEmpty(newValue))
             {
                 GridParent.ColumnDefinitions[0].Width = new GridLength(0);
+            }
+            else
+            {
+                GridParent.ColumnDefinitions[0].Width = new GridLength(1, GridUnitType.Star);
             }
         }
     }

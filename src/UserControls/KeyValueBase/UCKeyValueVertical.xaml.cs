@@ -14,13 +14,17 @@ namespace AuroraUIComponent.UserControls.KeyValueBase
         }
 
         /// <summary>
-        /// An empty key folds the key label away.
+        /// An empty key folds the key label away, and a key set later shows it again.
         /// </summary>
         protected override void KeyTextChanged(string newValue)
         {
             if (string.IsNullOrEmpty(newValue))
             {
                 GridParent.RowDefinitions[0].Height = new GridLength(0);
+            }
+            else
+            {
+                GridParent.RowDefinitions[0].Height = GridLength.Auto;
             }
         }
     }

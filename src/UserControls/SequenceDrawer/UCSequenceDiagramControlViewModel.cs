@@ -351,8 +351,9 @@ namespace AuroraUIComponent.UserControls.SequenceDrawer
             if (SelectedSeq != null)
             {
                 // Step mode is a property of the sequence itself, so it is cleared here rather
-                // than left on after the panel closes.
+                // than left on after the panel closes. The sequence lets go of this view model too.
                 SelectedSeq.ISeq.StepMode = false;
+                SelectedSeq.ISeq.RunStateChanged -= RunStateChanged;
             }
 
             ContentDiagram.Destroy();

@@ -83,6 +83,12 @@ namespace AuroraUIComponent.UserControls.TabView
         private bool _IsChangingTab = false;
 
         /// <summary>
+        /// Set while ChangeMenu selects a tab, so the selection handler does not undo it as a
+        /// change by the user.
+        /// </summary>
+        private bool _IsChangingByCode = false;
+
+        /// <summary>
         /// Constructor 
         /// </summary>
         public UCTabControl(IAuroraEnvironment aurora, List<TabItemEx> tabList, bool enableMenuChangebyUI = true, ICommand onSelectionChanged = null)
@@ -154,7 +160,9 @@ namespace AuroraUIComponent.UserControls.TabView
                 {
                     if (tabParent.SelectedIndex != tabIndex)
                     {
+                        _IsChangingByCode = true;
                         tabParent.SelectedIndex = tabIndex;
+                        _IsChangingByCode = false;
                     }
                 }
             });
@@ -224,7 +232,9 @@ namespace AuroraUIComponent.UserControls.TabView
 
         private void tabParent_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            if (_IsChangingTab) return;
+            // A selection change bubbling up from a list or combo box inside a page is not a tab
+            // change.
+            if (_IsChangingTab || e.OriginalSource != sender) return;
             var control = e.Source as TabControl;
             if (control != null)
             {
@@ -232,8 +242,8 @@ namespace AuroraUIComponent.UserControls.TabView
                 // SelectionChanged again, so the flag suppresses that nested call.
                 var item = e.RemovedItems.Count > 0 ? e.RemovedItems[0] as TabItem : null;
                 // With changes by the user turned off, every selection change reaching this point
-                // is undone.
-                if (!_EnableMenuChangebyUI)
+                // is undone, except one made by ChangeMenu.
+                if (!_EnableMenuChangebyUI && !_IsChangingByCode)
                 { 
                     _IsChangingTab = true;
                     control.SelectedItem = item;
