@@ -537,7 +537,7 @@ namespace AuroraUIComponent.UserControls
                         DrawText(dc, shape.Label,
                             Math.Min(shape.START_X, shape.END_X),
                             Math.Min(shape.START_Y, shape.END_Y) - 8,
-                            0, 0, shape.LineBrush, 10);
+                            0, 0, shape.LineBrush, FONT_HEIGHT);
                     }
                 }
             }
@@ -832,11 +832,11 @@ namespace AuroraUIComponent.UserControls
                 DrawDot(dc, pathList[i].X, pathList[i].Y, 0, 0, 2, brush, brushSize);
                 if (showLabel)
                 {
-                    DrawText(dc, $"#{i}", pathList[i].X + 5, pathList[i].Y + 5, 0, 0, brush, 10, TextAlignment.Center);
+                    DrawText(dc, $"#{i}", pathList[i].X + 5, pathList[i].Y + 5, 0, 0, brush, FONT_HEIGHT, TextAlignment.Center);
                 }
                 if (showPos)
                 {
-                    DrawText(dc, $"#{i}[{pathList[i].X.ToString("N2")},{pathList[i].Y.ToString("N2")}],Bulge[{pathList[i].Bulge.ToString("N2")}]", 50, i * 10 + 5, 0, 0, brush, 10, TextAlignment.Center);
+                    DrawText(dc, $"#{i}[{pathList[i].X.ToString("N2")},{pathList[i].Y.ToString("N2")}],Bulge[{pathList[i].Bulge.ToString("N2")}]", 50, i * 10 + 5, 0, 0, brush, FONT_HEIGHT, TextAlignment.Center);
                 }
                 double startX = ToCanvasX(pathList[i].X);
                 double startY = ToCanvasY(pathList[i].Y);
@@ -875,7 +875,7 @@ namespace AuroraUIComponent.UserControls
         }
 
         protected void DrawText(DrawingContext dc, string text, double origX, double origY,
-                double areaStartX, double areaStartY, Brush brush = null, int fontHeight = 10, TextAlignment align = TextAlignment.Center)
+                double areaStartX, double areaStartY, Brush brush = null, int fontHeight = FONT_HEIGHT, TextAlignment align = TextAlignment.Center)
         {
             if (dc == null)
             {
@@ -918,7 +918,7 @@ namespace AuroraUIComponent.UserControls
                             CultureInfo.GetCultureInfo("ko-KR"),
                             FlowDirection.LeftToRight,
                             new Typeface("Arial"),
-                            10,
+                            FONT_HEIGHT,
                             brush, PixelDip);
                 ft.TextAlignment = TextAlignment.Center;
 

@@ -1,6 +1,7 @@
 using Aurora;
 using Aurora.Api;
 using Aurora.View;
+using AuroraUIComponent.Sequence;
 using AuroraUIComponent.Util.WindowAPI;
 using Hermes.Functional;
 using System;
@@ -116,7 +117,7 @@ namespace AuroraUIComponent.Views
 
             // Event parameters are cast to a (log name, file name, text) tuple; events for other
             // log names are filtered out.
-            _AuroraEnv.EventObservable.AsObservable("EVENT_NOTIFY_HEADER_ADDED")
+            _AuroraEnv.EventObservable.AsObservable(CsvLogSequence.EVENT_NOTIFY_HEADER_ADDED)
                 .Select(x => (ValueTuple<string,string,string>)x.Param)
                 .Where(x=> x.Item1 == LogName)
                 .Subscribe(x =>
@@ -125,7 +126,7 @@ namespace AuroraUIComponent.Views
                     AddHeader(x.Item3);
                 });
 
-            _AuroraEnv.EventObservable.AsObservable("EVENT_NOTIFY_LOG_ADDED")
+            _AuroraEnv.EventObservable.AsObservable(CsvLogSequence.EVENT_NOTIFY_LOG_ADDED)
                 .Select(x => (ValueTuple<string, string, string>)x.Param)
                 .Where(x => x.Item1 == LogName)
                 .Subscribe(x =>
@@ -134,7 +135,7 @@ namespace AuroraUIComponent.Views
                     AddLine(x.Item3);
                 });
 
-            _AuroraEnv.EventObservable.AsObservable("EVENT_NOTIFY_LOG_FILE_CHANGED")
+            _AuroraEnv.EventObservable.AsObservable(CsvLogSequence.EVENT_NOTIFY_LOG_FILE_CHANGED)
                 .Select(x => (ValueTuple<string, string, string>)x.Param)
                 .Where(x => x.Item1 == LogName)
                 .Subscribe(x =>

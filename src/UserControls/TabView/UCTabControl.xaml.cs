@@ -14,6 +14,7 @@ using Aurora.Common;
 using System.Reactive;
 using Aurora.View;
 using Aurora.Api;
+using AuroraUIComponent.Sequence;
 
 namespace AuroraUIComponent.UserControls.TabView
 {
@@ -124,7 +125,7 @@ namespace AuroraUIComponent.UserControls.TabView
             }
 
             // Observable object that has the change event of EventObservable registered.
-            _AuroraEnv.EventObservable.AsObservable("AURORA_REQ_MENU_CHANGE_EXT")
+            _AuroraEnv.EventObservable.AsObservable(ScreenShotSequence.SYS_REQ_MENU_CHANGE_EXT)
                 .Select(x => x.Param as string)
                 .Subscribe(y =>  ChangeMenu(y));
         }
