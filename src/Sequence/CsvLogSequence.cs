@@ -139,7 +139,7 @@ namespace AuroraUIComponent.Sequence
 
                 // A file that already has lines is taken to have its header, a file holding only
                 // its header line included.
-                IsHeaderWritten = FStream.Length > 0 ? true : false;
+                IsHeaderWritten = FStream.Length > 0;
                 // This starts the clock for the time-based rollover in SeqCheckNewFile.
                 TimeResetCheckStartTime = DateTime.Now;
             }

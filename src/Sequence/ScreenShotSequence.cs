@@ -283,7 +283,7 @@ namespace AuroraUIComponent.Sequence
             {
                 // Rendering the window and using the clipboard must run on the UI thread, while
                 // the sequence runs elsewhere.
-                Application.Current.Dispatcher.Invoke((Action)(() =>
+                Application.Current.Dispatcher.Invoke(() =>
                 {
                     Size size = new Size(Application.Current.MainWindow.RenderSize.Width, Application.Current.MainWindow.RenderSize.Height);
                     // Size is in device-independent units rendered at 96 dpi, so on scaled
@@ -303,7 +303,7 @@ namespace AuroraUIComponent.Sequence
                         Clipboard.SetImage(rtb);
                     }
 
-                }));
+                });
             }
 
             // Incremented even when no file was written, so the run always moves on to the next

@@ -138,7 +138,7 @@ namespace AuroraUIComponent.Sequence
                 }
             }
 
-            var dlgRes = MessageDialog.Show(System.Windows.Application.Current.MainWindow, ApplicationExt.FindStrToken(System.Windows.Application.Current, "ScreenShot", true, "뭔가 잘못했어!"), new UCScreenShotSelect { DataContext = new UCScreenShotSelectViewModel(MenuList) }, MessageDialog.Type.OkCancel);
+            var dlgRes = MessageDialog.Show(System.Windows.Application.Current.MainWindow, strTitle, new UCScreenShotSelect { DataContext = new UCScreenShotSelectViewModel(MenuList) }, MessageDialog.Type.OkCancel);
             if (dlgRes == MessageDialog.Result.Ok)
             {
                 // Nothing starts when the user confirms with every item cleared.

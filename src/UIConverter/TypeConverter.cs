@@ -11,13 +11,13 @@ namespace AuroraUIComponent.UIConverter
     {
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            if (value is double df)
+            if (value is double)
                 return typeof(double);
-            else if (value is int di)
+            else if (value is int)
                 return typeof(int);
-            else if (value is string ds)
+            else if (value is string)
                 return typeof(string);
-            else if (value is bool db)
+            else if (value is bool)
                 return typeof(bool);
 
 

@@ -28,7 +28,7 @@ namespace AuroraUIComponent.UserControls
 
         public static readonly DependencyProperty MinValueProperty =
                                 DependencyProperty.Register(nameof(MinValue), typeof(int), typeof(UCKeyComboBoxNumber),
-                                new FrameworkPropertyMetadata((int)0, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, OnMinMaxValueChanged));
+                                new FrameworkPropertyMetadata(0, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, OnMinMaxValueChanged));
 
         public int MinValue
         {
@@ -38,7 +38,7 @@ namespace AuroraUIComponent.UserControls
 
         public static readonly DependencyProperty MaxValueProperty =
             DependencyProperty.Register(nameof(MaxValue), typeof(int), typeof(UCKeyComboBoxNumber),
-                                new FrameworkPropertyMetadata((int)2, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, OnMinMaxValueChanged));
+                                new FrameworkPropertyMetadata(2, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, OnMinMaxValueChanged));
 
         public int MaxValue
         {

@@ -245,9 +245,7 @@ namespace AuroraUIComponent.Util
                     }
                     else if (propertyInfo.PropertyType == typeof(string))
                     {
-                        string newString = value;
-
-                        propertyInfo.SetValue(item, newString);
+                        propertyInfo.SetValue(item, value);
                         return true;
                     }
                     else if (propertyInfo.PropertyType == typeof(bool))

@@ -250,7 +250,6 @@ namespace AuroraUIComponent.Views
             // Sample variance with n−1; for N = 1 this divides by zero.
             VarN = diff2 / (N - 1);
             StdN = Math.Sqrt(VarN);
-            double stdN = StdN;
 
             // Plain kurtosis m4 / m2², not excess kurtosis, so a normal distribution gives about
             // 3.

@@ -139,8 +139,7 @@ namespace AuroraUIComponent.Views
                     return;
                 }
 
-                string _line = arg[1];
-                Match match = regex.Match(_line);
+                Match match = regex.Match(arg[1]);
                 if (match.Success)
                 {
                     string name = match.Groups["name"].Value;
@@ -185,7 +184,7 @@ namespace AuroraUIComponent.Views
             catch (Exception ex)
             {
                 // for debug
-                logger.E($"{ex.Message}", "GetTact");
+                logger.E(ex.Message, "GetTact");
             }
         }
     }
