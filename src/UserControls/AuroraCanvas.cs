@@ -351,13 +351,13 @@ namespace AuroraUIComponent.UserControls
             // resource. If the resource is not found, the binding source is null and the header
             // stays empty.
             var res = TryFindResource("langTokens");
-            Binding binding1 = new Binding("Header")
+            Binding binding = new Binding("Header")
             {
                 Source = res,
                 Path = new PropertyPath("[OpenMagnifyingView]")
             };
             MenuItem mi = new MenuItem();
-            mi.SetBinding(MenuItem.HeaderProperty, binding1);
+            mi.SetBinding(MenuItem.HeaderProperty, binding);
             mi.Click += Click_ShowMagnificationWindowX5;
             this.ContextMenu.Items.Add(mi);
 

@@ -48,9 +48,9 @@ namespace AuroraUIComponent.UserControls
 
         private static void OnMinMaxValueChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            if(d is UCKeyComboBoxNumber C)
+            if(d is UCKeyComboBoxNumber control)
             {
-                C.ResizeComboBox();
+                control.ResizeComboBox();
             }
         }
 

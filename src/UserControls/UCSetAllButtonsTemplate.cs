@@ -55,9 +55,9 @@ namespace AuroraUIComponent.UserControls
             {
                 // Entries naming no property of T are dropped here, so the view model lists only
                 // properties that exist; the first match is taken.
-                var type = props.FirstOrDefault(x => x.Name == item.property);
-                if (type != default)
-                    SetAllDataVM.AddItem(item.display, item.property, !item.isShow, type.PropertyType);
+                var prop = props.FirstOrDefault(x => x.Name == item.property);
+                if (prop != default)
+                    SetAllDataVM.AddItem(item.display, item.property, !item.isShow, prop.PropertyType);
             }
 
             SetAllDataVM.DelegateSetAllCommand = new DelegateCommand(ProcessSetAllData);

@@ -19,18 +19,18 @@ namespace AuroraUIComponent.Views
         /// The user control passed in is hosted in the right pane; if its DataContext takes
         /// LogItemCase updates, the selected table row is forwarded there.
         /// </summary>
-        public TactTimeView(UserControl uIElement, Aurora.IAuroraEnvironment env) : this()
+        public TactTimeView(UserControl userControl, Aurora.IAuroraEnvironment env) : this()
         {
             Debug.Assert(bdUser != null, "bdUser returned null");
 
             TactTimeViewModel vm = new TactTimeViewModel(env);
             DataContext = vm;
 
-            this.bdUser.Child = uIElement;
-            var UserVM = uIElement.DataContext as IUser<LogItemCase>;
-            if (UserVM != null)
+            this.bdUser.Child = userControl;
+            var userVM = userControl.DataContext as IUser<LogItemCase>;
+            if (userVM != null)
             {
-                vm.UserVM = UserVM;
+                vm.UserVM = userVM;
             }         
         }
 

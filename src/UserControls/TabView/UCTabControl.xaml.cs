@@ -102,24 +102,24 @@ namespace AuroraUIComponent.UserControls.TabView
             _EnableMenuChangebyUI = enableMenuChangebyUI;
             _OnSelectionChanged = onSelectionChanged;
                
-            LangTokens _LangTokes = Application.Current.Resources["langTokens"] as LangTokens;
+            LangTokens langTokens = Application.Current.Resources["langTokens"] as LangTokens;
             foreach (TabItemEx Item in TabList)
             {
                 TabItem Tab = new TabItem();
                 // Indexer binding on the language tokens, so the header follows the current
                 // language.
-                Binding Bind = new Binding("[" + Item.Title + "]") { Source = _LangTokes, Mode = BindingMode.OneWay };
-                Tab.SetBinding(HeaderedContentControl.HeaderProperty, Bind);
+                Binding headerBinding = new Binding("[" + Item.Title + "]") { Source = langTokens, Mode = BindingMode.OneWay };
+                Tab.SetBinding(HeaderedContentControl.HeaderProperty, headerBinding);
                 
 
-                Binding Bind2 = new Binding("TabVisible") { Source = Item, Mode = BindingMode.OneWay };
-                Tab.SetBinding(UIElement.VisibilityProperty, Bind2);
+                Binding visibilityBinding = new Binding("TabVisible") { Source = Item, Mode = BindingMode.OneWay };
+                Tab.SetBinding(UIElement.VisibilityProperty, visibilityBinding);
 
-                Binding Bind3 = new Binding("IsEnabled") { Source = Item, Mode = BindingMode.OneWay };
-                Tab.SetBinding(UIElement.IsEnabledProperty, Bind3);
+                Binding enabledBinding = new Binding("IsEnabled") { Source = Item, Mode = BindingMode.OneWay };
+                Tab.SetBinding(UIElement.IsEnabledProperty, enabledBinding);
 
-                Binding Bind4 = new Binding("Content") { Source = Item, Mode = BindingMode.OneWay };
-                Tab.SetBinding(ContentControl.ContentProperty, Bind4);
+                Binding contentBinding = new Binding("Content") { Source = Item, Mode = BindingMode.OneWay };
+                Tab.SetBinding(ContentControl.ContentProperty, contentBinding);
 
                 tabParent.Items.Add(Tab);
             }
