@@ -55,8 +55,8 @@ namespace AuroraUIComponent.Sequence
                 string lastLogFile = Directory.GetFiles(CurLogDir).OrderBy(file => file).LastOrDefault();
                 if(initialCheck && ReUseFileIfExist && !string.IsNullOrEmpty(lastLogFile))
                 {
-                    string lastLogFileInfo = Path.Combine(CurLogDir, lastLogFile);
-                    if (File.Exists(lastLogFileInfo))
+                    string lastLogFilePath = Path.Combine(CurLogDir, lastLogFile);
+                    if (File.Exists(lastLogFilePath))
                     {
                         int lineCount = CalculateLineCount(lastLogFile);
                         // Reuse only happens while the file holds fewer lines than MaxLogCount.

@@ -122,13 +122,13 @@ namespace AuroraUIComponent.Sequence
             // The count doubles as the index into the selected items, so it must be reset before
             // each run.
             ScreenShotCount = 0;
-            if (param.Param is eReqType tmp)
+            if (param.Param is eReqType reqType)
             {
                 // Open-folder keeps the previous SaveFolder so End can open the folder of the last
                 // run.
-                if (tmp == eReqType.REQ_OPEN_FOLDER)
+                if (reqType == eReqType.REQ_OPEN_FOLDER)
                 {
-                    _Mode = tmp;
+                    _Mode = reqType;
                     Log.I("Open Last ScreenShot Folder : " + SaveFolder);
                     return SequenceAction.Ok();
                 }
@@ -142,7 +142,7 @@ namespace AuroraUIComponent.Sequence
                         // directory.
                         SaveFolder = Path.Combine(ApplicationExt.DataPath, SEQ_ScreenShot, SaveFolder);
                     }
-                    _Mode = tmp;
+                    _Mode = reqType;
 
                     Log.I("ScreenShot Start : Single");
                 }               

@@ -127,11 +127,11 @@ namespace AuroraUIComponent.Views
 
             foreach (FieldInfo info in fieldInfo)
             {
-                PropertyInfo it = GetType().GetProperty(info.Name);
-                if (it == null)
+                PropertyInfo property = GetType().GetProperty(info.Name);
+                if (property == null)
                     continue;
 
-                it.SetValue(this, info.GetValue(stat));
+                property.SetValue(this, info.GetValue(stat));
             }
         }
     }
